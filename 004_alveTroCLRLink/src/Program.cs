@@ -1,4 +1,5 @@
 using System;
+using alveTro.NetSvc;
 
 namespace alveTro.CLRLink
 {
