@@ -141,11 +141,6 @@ namespace alveTro.Tests
             Assert.Contains("Missing or invalid command argument.", CLRLink("/nothing"));
         }
 
-        static T Find<T>(Form form, string name) where T : Control
-        {
-            return (T)form.Controls.Find(name, true)[0];
-        }
-
         [Fact]
         public void Forms_ListTheVersionsAndRunTheActionsThroughTheirButtons()
         {
@@ -154,19 +149,19 @@ namespace alveTro.Tests
             {
                 compatibility.Show();
                 Assert.Equal(new[] { "Firefox: <non-existant>", "Internet Explorer: <non-existant>", "Opera: 10.10", "alveTro.NetSvc: 1.0.0.0" },
-                    Find<ListBox>(compatibility, "lstVersions").Items.Cast<string>());
-                Find<Button>(compatibility, "cmdClose").PerformClick();
+                    Forms.Find<ListBox>(compatibility, "lstVersions").Items.Cast<string>());
+                Forms.Find<Button>(compatibility, "cmdClose").PerformClick();
                 Assert.False(compatibility.Visible);
             }
 
             using (frmSetup setup = new frmSetup())
             {
                 setup.Show();
-                Find<Button>(setup, "cmdActivate").PerformClick();
-                Assert.Equal("Browsers pointed at NetSvc (safe mode: running browsers skipped).", Find<Label>(setup, "lblStatus").Text);
-                Find<CheckBox>(setup, "chkSafeMode").Checked = false;
-                Find<Button>(setup, "cmdRelease").PerformClick();
-                Assert.Equal("NetSvc taken out of the browsers (unsafe mode: running browsers closed).", Find<Label>(setup, "lblStatus").Text);
+                Forms.Find<Button>(setup, "cmdActivate").PerformClick();
+                Assert.Equal("Browsers pointed at NetSvc (safe mode: running browsers skipped).", Forms.Find<Label>(setup, "lblStatus").Text);
+                Forms.Find<CheckBox>(setup, "chkSafeMode").Checked = false;
+                Forms.Find<Button>(setup, "cmdRelease").PerformClick();
+                Assert.Equal("NetSvc taken out of the browsers (unsafe mode: running browsers closed).", Forms.Find<Label>(setup, "lblStatus").Text);
             }
         }
     }
