@@ -25,34 +25,27 @@ namespace alveTro.NetSvc
         //Actions for Activate button
         private void cmdActivate_Click(object sender, EventArgs e)
         {
-            try
-            {
-                new Config.Activate().All(chkSafeMode.Checked);
-                lblStatus.Text = "Browsers pointed at NetSvc" + ModeText();
-            }
-            catch (Exception ex)
-            {
-                lblStatus.Text = ex.Message;
-            }
+            RunAction(new Config.Activate().All, "Browsers pointed at NetSvc");
         }
 
         //Actions for Release button
         private void cmdRelease_Click(object sender, EventArgs e)
         {
+            RunAction(new Config.Release().All, "NetSvc taken out of the browsers");
+        }
+
+        //Runs Activate.All or Release.All in the chosen mode and says what was done
+        private void RunAction(Action<bool> all, string done)
+        {
             try
             {
-                new Config.Release().All(chkSafeMode.Checked);
-                lblStatus.Text = "NetSvc taken out of the browsers" + ModeText();
+                all(chkSafeMode.Checked);
+                lblStatus.Text = done + (chkSafeMode.Checked ? " (safe mode: running browsers skipped)." : " (unsafe mode: running browsers closed).");
             }
             catch (Exception ex)
             {
                 lblStatus.Text = ex.Message;
             }
-        }
-
-        private string ModeText()
-        {
-            return chkSafeMode.Checked ? " (safe mode: running browsers skipped)." : " (unsafe mode: running browsers closed).";
         }
 
         protected override void Dispose(bool disposing)
