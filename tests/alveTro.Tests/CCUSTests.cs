@@ -18,7 +18,7 @@ namespace alveTro.Tests
         readonly string id = Guid.NewGuid().ToString("N").Substring(0, 8);
         readonly string temp, product, key, installedFile, desktopLink, menuFolder, shippedScript;
         readonly string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ccScript.isc");
-        readonly Process program;
+        readonly string programName;
 
         public CCUSTests()
         {
@@ -45,9 +45,13 @@ namespace alveTro.Tests
             Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Internet Explorer").SetValue("Version", "8.0");
             Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings").SetValue("ProxyServer", "127.0.0.1:8080");
 
-            string exe = Path.Combine(temp, "ccs" + id);
-            File.Copy("/bin/sleep", exe);
-            program = Process.Start(exe, "60");
+            // The program to end runs on its own, not as a child of this process, as it would for the
+            // uninstaller; a child that is killed is reported as exited before it leaves the process list.
+            programName = "ccs" + id;
+            File.Copy("/bin/sleep", Path.Combine(temp, programName));
+            Process.Start("sh", "-c \"" + Path.Combine(temp, programName) + " 60 >/dev/null 2>&1 &\"").WaitForExit();
+            while (Process.GetProcessesByName(programName).Length == 0)
+                Thread.Sleep(10);
 
             // frmMain leaves its script reader open: Mono lets an open file be deleted, not rewritten.
             shippedScript = File.ReadAllText(script);
@@ -56,7 +60,7 @@ namespace alveTro.Tests
             {
                 "company#CCUS Tests", "product#" + product, "file#x::ccus-" + id + "\\app.dll",
                 "hklm#" + key + "::InstallPath", "hkcu#" + key + "::Settings",
-                "short#App::%desktop%", "short#Help::%programdata%", "kill#ccs" + id
+                "short#App::%desktop%", "short#Help::%programdata%", "kill#" + programName
             });
         }
 
@@ -64,7 +68,7 @@ namespace alveTro.Tests
         {
             File.Delete(script);
             File.WriteAllText(script, shippedScript);
-            if (!program.HasExited) program.Kill();
+            foreach (Process program in Process.GetProcessesByName(programName)) program.Kill();
             Registry.LocalMachine.DeleteSubKeyTree(key, false);
             Registry.CurrentUser.DeleteSubKeyTree(key, false);
             Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Internet Explorer").DeleteValue("Version", false);
@@ -90,27 +94,34 @@ namespace alveTro.Tests
         [Fact]
         public void Window_OpensWithItsIconAndOptions_AndCloseClosesIt()
         {
-            frmMain form = new frmMain();
-            form.Show();
-            Assert.NotNull(form.Icon);
-            Assert.True(Forms.Find<RadioButton>(form, "optAll").Checked);
-            Assert.False(Forms.Find<RadioButton>(form, "optUser").Checked);
-            Assert.True(Forms.Find<Button>(form, "cmdInstall").Enabled);
+            Forms.Run(() =>
+            {
+                frmMain form = new frmMain();
+                form.Show();
+                Assert.NotNull(form.Icon);
+                Assert.True(Forms.Find<RadioButton>(form, "optAll").Checked);
+                Assert.False(Forms.Find<RadioButton>(form, "optUser").Checked);
+                Assert.True(Forms.Find<Button>(form, "cmdInstall").Enabled);
 
-            Forms.Find<Button>(form, "cmdClose").PerformClick();
-            Assert.True(form.IsDisposed);
+                Forms.Find<Button>(form, "cmdClose").PerformClick();
+                Assert.True(form.IsDisposed);
+            });
         }
 
         [Fact]
         public void UninstallForAllUsers_RemovesEverythingTheScriptNames()
         {
-            using (frmMain form = new frmMain())
+            Forms.Run(() =>
             {
-                form.Show();
-                Assert.Equal("Uninstall Complete! Thank you for using " + product + ".", Uninstall(form));
-            }
+                using (frmMain form = new frmMain())
+                {
+                    form.Show();
+                    Assert.Equal("Uninstall Complete! Thank you for using " + product + ".", Uninstall(form));
+                }
+            });
 
-            Assert.True(program.WaitForExit(5000));
+            // Nothing here reaps orphans, so the ended program stays listed as a zombie.
+            Assert.All(Process.GetProcessesByName(programName), p => Assert.Contains(") Z ", File.ReadAllText("/proc/" + p.Id + "/stat")));
             Assert.False(File.Exists(installedFile));
             Assert.Null(Registry.LocalMachine.CreateSubKey(key).GetValue("InstallPath"));
             Assert.Null(Registry.CurrentUser.CreateSubKey(key).GetValue("Settings"));
@@ -125,12 +136,15 @@ namespace alveTro.Tests
         [Fact]
         public void UninstallForThisUserOnly_KeepsFilesAndMachineValues()
         {
-            using (frmMain form = new frmMain())
+            Forms.Run(() =>
             {
-                form.Show();
-                Forms.Find<RadioButton>(form, "optUser").PerformClick();
-                Uninstall(form);
-            }
+                using (frmMain form = new frmMain())
+                {
+                    form.Show();
+                    Forms.Find<RadioButton>(form, "optUser").PerformClick();
+                    Uninstall(form);
+                }
+            });
 
             Assert.True(File.Exists(installedFile));
             Assert.Equal(temp, Registry.LocalMachine.CreateSubKey(key).GetValue("InstallPath"));

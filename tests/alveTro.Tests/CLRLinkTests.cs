@@ -145,24 +145,27 @@ namespace alveTro.Tests
         public void Forms_ListTheVersionsAndRunTheActionsThroughTheirButtons()
         {
             Installed(OperaKey, "Version", "10.10");
-            using (frmCompatibility compatibility = new frmCompatibility())
+            Forms.Run(() =>
             {
-                compatibility.Show();
-                Assert.Equal(new[] { "Firefox: <non-existant>", "Internet Explorer: <non-existant>", "Opera: 10.10", "alveTro.NetSvc: 1.0.0.0" },
-                    Forms.Find<ListBox>(compatibility, "lstVersions").Items.Cast<string>());
-                Forms.Find<Button>(compatibility, "cmdClose").PerformClick();
-                Assert.False(compatibility.Visible);
-            }
+                using (frmCompatibility compatibility = new frmCompatibility())
+                {
+                    compatibility.Show();
+                    Assert.Equal(new[] { "Firefox: <non-existant>", "Internet Explorer: <non-existant>", "Opera: 10.10", "alveTro.NetSvc: 1.0.0.0" },
+                        Forms.Find<ListBox>(compatibility, "lstVersions").Items.Cast<string>());
+                    Forms.Find<Button>(compatibility, "cmdClose").PerformClick();
+                    Assert.False(compatibility.Visible);
+                }
 
-            using (frmSetup setup = new frmSetup())
-            {
-                setup.Show();
-                Forms.Find<Button>(setup, "cmdActivate").PerformClick();
-                Assert.Equal("Browsers pointed at NetSvc (safe mode: running browsers skipped).", Forms.Find<Label>(setup, "lblStatus").Text);
-                Forms.Find<CheckBox>(setup, "chkSafeMode").Checked = false;
-                Forms.Find<Button>(setup, "cmdRelease").PerformClick();
-                Assert.Equal("NetSvc taken out of the browsers (unsafe mode: running browsers closed).", Forms.Find<Label>(setup, "lblStatus").Text);
-            }
+                using (frmSetup setup = new frmSetup())
+                {
+                    setup.Show();
+                    Forms.Find<Button>(setup, "cmdActivate").PerformClick();
+                    Assert.Equal("Browsers pointed at NetSvc (safe mode: running browsers skipped).", Forms.Find<Label>(setup, "lblStatus").Text);
+                    Forms.Find<CheckBox>(setup, "chkSafeMode").Checked = false;
+                    Forms.Find<Button>(setup, "cmdRelease").PerformClick();
+                    Assert.Equal("NetSvc taken out of the browsers (unsafe mode: running browsers closed).", Forms.Find<Label>(setup, "lblStatus").Text);
+                }
+            });
         }
     }
 }

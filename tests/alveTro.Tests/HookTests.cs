@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using alveTro.NetHook;
 using Xunit;
 
@@ -16,7 +15,6 @@ namespace alveTro.Tests
             BlockingCollection<bool> changes = new BlockingCollection<bool>();
             hook.ActiveChange += () => changes.Add(hook.IsActive);
             hook.Init();
-            Thread.Sleep(1000);
 
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -28,11 +26,15 @@ namespace alveTro.Tests
             }
             listener.Stop();
 
-            // An idle change can come first: the dormant timer runs from Init on.
-            bool state;
-            do Assert.True(changes.TryTake(out state, 5000)); while (!state);
-            Assert.True(changes.TryTake(out state, 5000));
-            Assert.False(state);
+            // The test host's own traffic on this machine may add changes of its own, so the test
+            // waits for an idle change that follows an active one.
+            bool state, sawActive = false, idleAfterActive = false;
+            while (!idleAfterActive && changes.TryTake(out state, 5000))
+            {
+                idleAfterActive = sawActive && !state;
+                sawActive |= state;
+            }
+            Assert.True(idleAfterActive);
         }
     }
 }
