@@ -89,7 +89,8 @@ namespace CCUS
         private void LoadScript()
         {
             string[] varItems;
-            System.IO.StreamReader S = new StreamReader(varScript);
+            // The using statement closes the script file when reading ends, also on an error.
+            using (System.IO.StreamReader S = new StreamReader(varScript))
             while (!S.EndOfStream)
             {
                 // Each script line has the form keyword#value. The keyword is trimmed and matched
@@ -178,8 +179,13 @@ namespace CCUS
 
                 foreach (System.Diagnostics.Process Proc in tmpProcs)
                 {
-                    if (Proc.ProcessName.Trim().ToLower() == L.Trim().ToLower())
-                        Proc.Kill();
+                    // A process that has exited or may not be ended by this user is skipped.
+                    try
+                    {
+                        if (Proc.ProcessName.Trim().ToLower() == L.Trim().ToLower())
+                            Proc.Kill();
+                    }
+                    catch { }
                 }
             }
         }
@@ -199,9 +205,13 @@ namespace CCUS
                     {
                         // The process name is the entry minus ".exe", so "app.exe" matches the
                         // process "app". ProcessName holds no folder, so this matches only entries
-                        // without a folder part.
-                        if (Proc.ProcessName.Trim().ToLower() == L.Replace(".exe","").Trim().ToLower())
-                            Proc.Kill();
+                        // without a folder part. A process that has exited or may not be ended is skipped.
+                        try
+                        {
+                            if (Proc.ProcessName.Trim().ToLower() == L.Replace(".exe","").Trim().ToLower())
+                                Proc.Kill();
+                        }
+                        catch { }
                     }    
                 }
             }
@@ -387,8 +397,11 @@ namespace CCUS
         private void bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // RunWorkerCompleted runs on the UI thread, so the status can be set directly without
-            // Invoke.
-            StatusUpdate("Uninstall Complete! Thank you for using " + varProduct + ".");
+            // Invoke. A step that threw ends the worker early, and its error is shown instead.
+            if (e.Error != null)
+                StatusUpdate("Uninstall failed: " + e.Error.Message);
+            else
+                StatusUpdate("Uninstall Complete! Thank you for using " + varProduct + ".");
             cmdClose.Enabled = true;
 
             //Cleanup

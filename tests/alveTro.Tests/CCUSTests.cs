@@ -53,9 +53,7 @@ namespace alveTro.Tests
             while (Process.GetProcessesByName(programName).Length == 0)
                 Thread.Sleep(10);
 
-            // frmMain leaves its script reader open: Mono lets an open file be deleted, not rewritten.
             shippedScript = File.ReadAllText(script);
-            File.Delete(script);
             File.WriteAllLines(script, new[]
             {
                 "company#CCUS Tests", "product#" + product, "file#x::ccus-" + id + "\\app.dll",
@@ -66,7 +64,6 @@ namespace alveTro.Tests
 
         public void Dispose()
         {
-            File.Delete(script);
             File.WriteAllText(script, shippedScript);
             foreach (Process program in Process.GetProcessesByName(programName)) program.Kill();
             Registry.LocalMachine.DeleteSubKeyTree(key, false);
@@ -80,15 +77,15 @@ namespace alveTro.Tests
         static string Uninstall(frmMain form)
         {
             Forms.Find<Button>(form, "cmdInstall").PerformClick();
-            Label status = Forms.Find<Label>(form, "lblStatus");
+            Button close = Forms.Find<Button>(form, "cmdClose");
             Stopwatch waited = Stopwatch.StartNew();
-            while (!status.Text.StartsWith("Uninstall Complete!") && waited.ElapsedMilliseconds < 20000)
+            while (!close.Enabled && waited.ElapsedMilliseconds < 20000)
             {
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
             Assert.Equal(100, Forms.Find<ProgressBar>(form, "pbProgress").Value);
-            return status.Text;
+            return Forms.Find<Label>(form, "lblStatus").Text;
         }
 
         [Fact]
@@ -153,6 +150,24 @@ namespace alveTro.Tests
             Assert.Null(Registry.CurrentUser.CreateSubKey(@"SOFTWARE\CCIS\Location").GetValue(product));
             Assert.False(File.Exists(desktopLink));
             Assert.False(Directory.Exists(menuFolder));
+        }
+
+        [Fact]
+        public void Uninstall_WhenAStepThrows_ReportsTheFailure()
+        {
+            // Without a product line the worker throws when it removes the CCIS values.
+            File.WriteAllLines(script, new[] { "company#CCUS Tests", "hkcu#" + key + "::Settings" });
+            string status = null;
+            Forms.Run(() =>
+            {
+                using (frmMain form = new frmMain())
+                {
+                    form.Show();
+                    status = Uninstall(form);
+                }
+            });
+
+            Assert.StartsWith("Uninstall failed: ", status);
         }
     }
 }
