@@ -31,6 +31,14 @@ namespace alveTro.NetHook
         /// </summary>
         int varDormant = 3000;
         /// <summary>
+        /// Lock shared by both timer handlers, which run on separate pool threads
+        /// </summary>
+        object varLock = new object();
+        /// <summary>
+        /// Time of the last restart of timerDormant
+        /// </summary>
+        DateTime varRestart = DateTime.MinValue;
+        /// <summary>
         /// Initializes network interface statistics
         /// </summary>
         public void Init()
@@ -49,8 +57,8 @@ namespace alveTro.NetHook
             timerCheck.Start();
             //Setting timer parameters and enabling
             timerDormant.Elapsed += new System.Timers.ElapsedEventHandler(OnDormantTimedEvent);
-            // The dormant timer is enabled here without any traffic, so an idle event can fire
-            // even though no active event came first.
+            // The dormant timer is enabled here without any traffic; when it elapses while the
+            // network is still idle, it raises no event.
             timerDormant.Interval = varDormant;
             timerDormant.Enabled = true;
         }
@@ -71,6 +79,7 @@ namespace alveTro.NetHook
                         // 750 ms, so less than 64 bytes sent in one tick never marks the network
                         // active. Example: 1000 then 1070 gives 70, which counts.
                         if (nicArray[i].GetIPv4Statistics().BytesSent - intSent[i] >= 64) //If the byte difference is at least 64 bytes (to discount broadcasting or routing protocols)
+                        lock (varLock) //The dormant handler may not run in between
                         {
                             if (!intNetActive) //If the network was not previously active
                             {
@@ -85,6 +94,7 @@ namespace alveTro.NetHook
                             // from the next restart on.
                             timerDormant.Interval = varDormant; //Reset timer to initial value
                             timerDormant.Start(); //Restart timer
+                            varRestart = DateTime.Now;
                         }
                         // Stored even when under the threshold, so small amounts never add up
                         // across ticks.
@@ -117,11 +127,21 @@ namespace alveTro.NetHook
         /// </summary>
         void OnDormantTimedEvent(object source, System.Timers.ElapsedEventArgs e)
         {
-            // Runs on a timer thread, the same as the check handler; the flag is shared between
-            // them with no lock.
-            intNetActive = false; //Setting status to inactive
-            if (ActiveChange != null) ActiveChange(); //Raising event
-            timerDormant.Stop(); //Stopping timer
+            // Runs on a timer thread, the same as the check handler; both take varLock around the
+            // flag, so the events follow the status changes in order.
+            lock (varLock)
+            {
+                // An elapse signalled before the last restart is stale; the restarted countdown
+                // runs on and raises the idle change when it is due.
+                if (e.SignalTime <= varRestart)
+                    return;
+                if (intNetActive) //Only a change from active raises the event
+                {
+                    intNetActive = false; //Setting status to inactive
+                    if (ActiveChange != null) ActiveChange(); //Raising event
+                }
+                timerDormant.Stop(); //Stopping timer
+            }
         }
         /// <summary>
         /// Event delegate
