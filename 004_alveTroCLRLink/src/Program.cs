@@ -39,9 +39,8 @@ namespace alveTro.CLRLink
             catch
             {
                 Console.WriteLine("Could not load MSIL class 'alveTro.NetSvc.dll'! Terminating...");
-                // Exit code 0 is used here as on every other path, so a caller cannot tell a load
-                // failure from success by the exit code.
-                Environment.Exit(0);
+                // Exit code 1 lets a caller tell a load failure from success.
+                Environment.Exit(1);
                 return;
             }
 
@@ -174,10 +173,10 @@ namespace alveTro.CLRLink
             catch(Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                // Exit code 1 tells a calling script that All failed.
+                Environment.Exit(1);
             }
 
-            // Exit is called whether or not All succeeded, so errors show only as the printed
-            // exception and never in the exit code.
             Environment.Exit(0);
         }
 
@@ -191,6 +190,7 @@ namespace alveTro.CLRLink
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                Environment.Exit(1);
             }
 
             Environment.Exit(0);
@@ -232,6 +232,7 @@ namespace alveTro.CLRLink
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                Environment.Exit(1);
             }
 
             Environment.Exit(0);
@@ -248,6 +249,7 @@ namespace alveTro.CLRLink
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                Environment.Exit(1);
             }
 
             Environment.Exit(0);
