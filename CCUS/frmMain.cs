@@ -95,58 +95,58 @@ namespace CCUS
             {
                 // Each script line has the form keyword#value. The keyword is trimmed and matched
                 // case-insensitively, and lines with an unknown keyword are skipped.
-                varItems = Microsoft.VisualBasic.Strings.Split(S.ReadLine().ToString().Trim(), "#", -1, Microsoft.VisualBasic.CompareMethod.Text);
+                varItems = Microsoft.VisualBasic.Strings.Split(S.ReadLine().Trim(), "#", -1, Microsoft.VisualBasic.CompareMethod.Text);
                 switch (varItems[0].ToLower().Trim())
                 {
                     case "company":
                         if (varItems[1] != null)
-                            varCompany = varItems[1].ToString().Trim();
+                            varCompany = varItems[1].Trim();
                         break;
                     case "product":
                         if (varItems[1] != null)
-                            varProduct = varItems[1].ToString().Trim();
+                            varProduct = varItems[1].Trim();
                         break;
                     case "file":
                         if (varItems[1] != null)
                         {
-                            string[] spFile = Microsoft.VisualBasic.Strings.Split(varItems[1].ToString(), "::", -1, Microsoft.VisualBasic.CompareMethod.Text);
+                            string[] spFile = Microsoft.VisualBasic.Strings.Split(varItems[1], "::", -1, Microsoft.VisualBasic.CompareMethod.Text);
 
                             // A "file" value is split on "::" and only the second part is kept. It
                             // is a path relative to the install folder.
-                            lstFiles.Add(spFile[1].ToString());
+                            lstFiles.Add(spFile[1]);
                         }
                         break;
                     case "hkcu":
                         if (varItems[1] != null)
                         {
-                            string[] spRegC = Microsoft.VisualBasic.Strings.Split(varItems[1].ToString(), "::", -1, Microsoft.VisualBasic.CompareMethod.Text);
+                            string[] spRegC = Microsoft.VisualBasic.Strings.Split(varItems[1], "::", -1, Microsoft.VisualBasic.CompareMethod.Text);
                             
                             // lstHKCU and lstHKCUKey are filled in pairs, so index i in one
                             // matches index i in the other. UninstallHKCU depends on that pairing.
-                            lstHKCU.Add(spRegC[0].ToString());
-                            lstHKCUKey.Add(spRegC[1].ToString());
+                            lstHKCU.Add(spRegC[0]);
+                            lstHKCUKey.Add(spRegC[1]);
                         }
                         break;
                     case "hklm":
                         if (varItems[1] != null)
                         {
-                            string[] spRegL = Microsoft.VisualBasic.Strings.Split(varItems[1].ToString(), "::", -1, Microsoft.VisualBasic.CompareMethod.Text);
+                            string[] spRegL = Microsoft.VisualBasic.Strings.Split(varItems[1], "::", -1, Microsoft.VisualBasic.CompareMethod.Text);
                             
                             // lstHKLM and lstHKLMKey stay index-aligned in the same way for
                             // UninstallHKLM.
-                            lstHKLM.Add(spRegL[0].ToString());
-                            lstHKLMKey.Add(spRegL[1].ToString());
+                            lstHKLM.Add(spRegL[0]);
+                            lstHKLMKey.Add(spRegL[1]);
                         }
                         break;
                     case "short":
                         if (varItems[1] != null)
                         {
-                            string[] spShortcut = Microsoft.VisualBasic.Strings.Split(varItems[1].ToString(), "::", -1, Microsoft.VisualBasic.CompareMethod.Text);
+                            string[] spShortcut = Microsoft.VisualBasic.Strings.Split(varItems[1], "::", -1, Microsoft.VisualBasic.CompareMethod.Text);
                             
                             // A "short" value is name::folder and is stored as folder\name.lnk.
                             // For example, "App::%desktop%" becomes "%desktop%\App.lnk", and the
                             // token is replaced in UninstallShortcuts.
-                            lstShortcuts.Add(spShortcut[1].ToString() + "\\" + spShortcut[0].ToString() + ".lnk");
+                            lstShortcuts.Add(spShortcut[1] + "\\" + spShortcut[0] + ".lnk");
                         }
                         break;
                     case "kill":
@@ -154,7 +154,7 @@ namespace CCUS
                         {
                             // Kill names are stored trimmed and lower-case because they are
                             // compared against Process.ProcessName, which has no ".exe" extension.
-                            lstKill.Add(varItems[1].ToString().Trim().ToLower());
+                            lstKill.Add(varItems[1].Trim().ToLower());
                         }
                         break;
                 }
@@ -175,9 +175,7 @@ namespace CCUS
         {
             foreach (string L in lstKill)
             {
-                System.Diagnostics.Process[] tmpProcs = System.Diagnostics.Process.GetProcesses();
-
-                foreach (System.Diagnostics.Process Proc in tmpProcs)
+                foreach (System.Diagnostics.Process Proc in System.Diagnostics.Process.GetProcesses())
                 {
                     // A process that has exited or may not be ended by this user is skipped.
                     try
@@ -199,9 +197,7 @@ namespace CCUS
             {
                 if (L.Contains(".exe"))
                 {
-                    System.Diagnostics.Process[] tmpProcs = System.Diagnostics.Process.GetProcesses();
-
-                    foreach (System.Diagnostics.Process Proc in tmpProcs)
+                    foreach (System.Diagnostics.Process Proc in System.Diagnostics.Process.GetProcesses())
                     {
                         // The process name is the entry minus ".exe", so "app.exe" matches the
                         // process "app". ProcessName holds no folder, so this matches only entries
@@ -234,8 +230,8 @@ namespace CCUS
            {
                // CreateSubKey opens the key, or creates it if missing, instead of throwing.
                // DeleteValue with false ignores a value that is already gone.
-               Microsoft.Win32.RegistryKey RegLM = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(lstHKLM[i].ToString());
-               RegLM.DeleteValue(lstHKLMKey[i].ToString(), false);
+               Microsoft.Win32.RegistryKey RegLM = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(lstHKLM[i]);
+               RegLM.DeleteValue(lstHKLMKey[i], false);
                RegLM.Close();
            }
         }
@@ -246,9 +242,9 @@ namespace CCUS
 
             for (int a = 0; a < lstHKCU.Count; a++)
             {
-                Microsoft.Win32.RegistryKey RegLM = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(lstHKCU[a].ToString());
-                RegLM.DeleteValue(lstHKCUKey[a].ToString(), false);
-                RegLM.Close();
+                Microsoft.Win32.RegistryKey RegCU = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(lstHKCU[a]);
+                RegCU.DeleteValue(lstHKCUKey[a], false);
+                RegCU.Close();
             }
         }
 
@@ -256,7 +252,7 @@ namespace CCUS
         private void UninstallShortcuts()
         {
             string varMenu = null;
-            string wukDesktop = System.Environment.GetEnvironmentVariable("userprofile") + "\\Desktop";
+            string varDesktop = System.Environment.GetEnvironmentVariable("userprofile") + "\\Desktop";
 
             // Without a %programdata% variable, the Start Menu under the user profile is used
             // instead.
@@ -283,11 +279,11 @@ namespace CCUS
                 {
                     // The tokens stored by LoadScript are replaced here with the real menu and
                     // desktop folders.
-                    System.IO.File.Delete(L.Replace("%programdata%", varMenu).Replace("%desktop%", wukDesktop));
+                    System.IO.File.Delete(L.Replace("%programdata%", varMenu).Replace("%desktop%", varDesktop));
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(ex.Message.ToString(), this.Text, MessageBoxButtons.OK,MessageBoxIcon.Error);
+                    MessageBox.Show(ex.Message, this.Text, MessageBoxButtons.OK,MessageBoxIcon.Error);
                 }
             }
 
@@ -298,7 +294,7 @@ namespace CCUS
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString(), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
             try
@@ -323,57 +319,48 @@ namespace CCUS
             // just shortcuts and current-user values.
             if (optUser.Checked == false)
             {
-                OnStatusUpdate LetsLogIt = new OnStatusUpdate(this.StatusUpdate);
                 // Controls may only be changed on the UI thread. Invoke marshals the call there
                 // and waits until it finishes.
-                this.Invoke(LetsLogIt, new object[] { "Killing applications..." });
+                this.Invoke(new OnStatusUpdate(this.StatusUpdate), new object[] { "Killing applications..." });
 
                 KillFiles();
 
-                OnStatusUpdate LetsLogRemFiles = new OnStatusUpdate(this.StatusUpdate);
-                this.Invoke(LetsLogRemFiles, new object[] { "Removing files..." });
+                this.Invoke(new OnStatusUpdate(this.StatusUpdate), new object[] { "Removing files..." });
 
                 UninstallFiles();
 
-                OnProgressUpdate LetsProg = new OnProgressUpdate(this.ProgressUpdate);
-                this.Invoke(LetsProg, new object[] { 25 });
+                this.Invoke(new OnProgressUpdate(this.ProgressUpdate), new object[] { 25 });
 
-                OnStatusUpdate LetsLogHKLM = new OnStatusUpdate(this.StatusUpdate);
-                this.Invoke(LetsLogHKLM, new object[] { "Removing local machine registry entries..." });
+                this.Invoke(new OnStatusUpdate(this.StatusUpdate), new object[] { "Removing local machine registry entries..." });
 
                 UninstallHKLM();
 
-                OnProgressUpdate LetsProg2 = new OnProgressUpdate(this.ProgressUpdate);
-                this.Invoke(LetsProg2, new object[] { 50 });
+                this.Invoke(new OnProgressUpdate(this.ProgressUpdate), new object[] { 50 });
             }
 
-            OnStatusUpdate LetsLogShort = new OnStatusUpdate(this.StatusUpdate);
-            this.Invoke(LetsLogShort, new object[] { "Removing shortcuts..." });
+            this.Invoke(new OnStatusUpdate(this.StatusUpdate), new object[] { "Removing shortcuts..." });
 
             UninstallShortcuts();
 
-            OnProgressUpdate LetsProg3 = new OnProgressUpdate(this.ProgressUpdate);
-            this.Invoke(LetsProg3, new object[] { 75 });
+            this.Invoke(new OnProgressUpdate(this.ProgressUpdate), new object[] { 75 });
 
-            OnStatusUpdate LetsLogHKCU = new OnStatusUpdate(this.StatusUpdate);
-            this.Invoke(LetsLogHKCU, new object[] { "Removing current user registry entries..." });
+            this.Invoke(new OnStatusUpdate(this.StatusUpdate), new object[] { "Removing current user registry entries..." });
 
             UninstallHKCU();
 
-            OnProgressUpdate LetsProg4 = new OnProgressUpdate(this.ProgressUpdate);
-            this.Invoke(LetsProg4, new object[] { 100 });
+            this.Invoke(new OnProgressUpdate(this.ProgressUpdate), new object[] { 100 });
 
             //Removing our HKCU Registry Value
-            Microsoft.Win32.RegistryKey RegKeyL = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"SOFTWARE\CCIS");
-            RegKeyL.DeleteValue(varProduct.ToString(), false);
+            Microsoft.Win32.RegistryKey RegCCIS = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"SOFTWARE\CCIS");
+            RegCCIS.DeleteValue(varProduct.ToString(), false);
 
-            RegKeyL.Close();
+            RegCCIS.Close();
 
             //Removing our HKCU Location Value
-            Microsoft.Win32.RegistryKey RegKeyL2 = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"SOFTWARE\CCIS\Location");
-            RegKeyL2.DeleteValue(varProduct.ToString(), false);
+            Microsoft.Win32.RegistryKey RegLocation = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"SOFTWARE\CCIS\Location");
+            RegLocation.DeleteValue(varProduct.ToString(), false);
 
-            RegKeyL2.Close();
+            RegLocation.Close();
 
         }
 
