@@ -58,7 +58,7 @@ namespace alveTro.CLRLink
             }
 
             // The switch is already trimmed and lower-cased above, so matching ignores case and
-            // surrounding spaces; the later Trim and ToLower calls repeat that step.
+            // surrounding spaces.
             if (param == "/release")
             {
                 Console.WriteLine("Linking...");
@@ -77,7 +77,7 @@ namespace alveTro.CLRLink
                 return;
             }
             
-            if (param.Trim().ToLower() == "/activate")
+            if (param == "/activate")
             {
                 Console.WriteLine("Linking...");
                 Console.WriteLine("#EXEC: alveTro.NetSvc.Config.Activate(bool SafeMode = true)");
@@ -86,7 +86,7 @@ namespace alveTro.CLRLink
                 return;
             }
 
-            if (param.Trim().ToLower() == "/activate-unsafe")
+            if (param == "/activate-unsafe")
             {
                 Console.WriteLine("Linking...");
                 Console.WriteLine("#EXEC: alveTro.NetSvc.Config.Activate(bool SafeMode = false)");
@@ -95,7 +95,7 @@ namespace alveTro.CLRLink
                 return;
             }
             
-            if (param.Trim().ToLower() == "/compatibility")
+            if (param == "/compatibility")
             {
                 Console.WriteLine("Linking...");
                 Console.WriteLine("#RTRN: alveTro.NetSvc.Config.BrowserVersion()");
@@ -104,13 +104,13 @@ namespace alveTro.CLRLink
                 return;
             }
 
-            if(param.Trim().ToLower() == "/gui-setup")
+            if(param == "/gui-setup")
             {
                 GUISetup();
                 return;
             }
 
-            if (param.Trim().ToLower() == "/gui-version")
+            if (param == "/gui-version")
             {
                 GUICompat();
                 return;
@@ -210,9 +210,9 @@ namespace alveTro.CLRLink
 
                 // A version of -1 prints as "<non-existant>". Replace acts on the text, so any
                 // "-1" inside a longer value is also replaced.
-                Console.WriteLine("> FIREFOX_ " + bv.VersionFirefox.ToString().Replace("-1", "<non-existant>"));
-                Console.WriteLine("> IEXPLORE " + bv.VersionInternetExplorer.ToString().Replace("-1", "<non-existant>"));
-                Console.WriteLine("> OPERA___ " + bv.VersionOpera.ToString().Replace("-1", "<non-existant>"));
+                Console.WriteLine("> FIREFOX_ " + bv.VersionFirefox.Replace("-1", "<non-existant>"));
+                Console.WriteLine("> IEXPLORE " + bv.VersionInternetExplorer.Replace("-1", "<non-existant>"));
+                Console.WriteLine("> OPERA___ " + bv.VersionOpera.Replace("-1", "<non-existant>"));
             }
             catch(Exception ex)
             {

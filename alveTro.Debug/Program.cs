@@ -54,7 +54,7 @@ namespace alveTro.Debug {
             // whose name contains "loopback" is hidden.
             if (!nicArray[i].Name.ToLower().Contains("loopback")) {
                Console.WriteLine();
-               Console.WriteLine("    " + nicArray[i].Name.ToString().ToUpper());
+               Console.WriteLine("    " + nicArray[i].Name.ToUpper());
                // These are running IPv4 totals read fresh on each tick, not the change since the
                // last tick.
                Console.WriteLine("    Bytes Sent: " + nicArray[i].GetIPv4Statistics().BytesSent.ToString());
